@@ -28,7 +28,7 @@ namespace Todo
 				label.AutoSize = true;
 				label.MaximumSize = new Size(285, 0);
 				label.Location = new Point(8, y);
-				label.Text = ((Node)alert.Node.Tag).Text + "\n" + alert.Reason;
+				label.Text = alert.Reason + ": " + ((Node)alert.Node.Tag).Text;
 				_alertPanel.Controls.Add(label);
 
 				LinkLabel link = new LinkLabel();
@@ -39,7 +39,7 @@ namespace Todo
 				link.LinkClicked += new LinkLabelLinkClickedEventHandler(link_LinkClicked);
 				_alertPanel.Controls.Add(link);
 
-				y += 40;
+				y += Math.Max(label.Height, link.Height) + 12;
 			}
 		}
 

@@ -67,6 +67,8 @@ namespace Todo
 		private System.Windows.Forms.ToolStripMenuItem newNoteToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem newSubnoteToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem deleteActionToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem removeStartDateToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem removeDueDateToolStripMenuItem;
 		private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
 		private System.Windows.Forms.ToolStripMenuItem editToolStripMenuItem;
 		private TreeColumn _columnAction;
@@ -1142,7 +1144,17 @@ namespace Todo
 			button.BackColor = Settings.TAG_BAR_UNCLICKED_BACK_COLOR;
 			button.Margin = new Padding( 10, 0, 0, 0 );
 			button.CheckedChanged += new EventHandler( button_CheckedChanged );
+			button.Click += new EventHandler( button_Click );
 			return button;
+		}
+
+		/// <summary>
+		/// Click follows only a user's toggle, so undo and redo, which set Checked, record nothing.
+		/// </summary>
+		private void button_Click( object sender, System.EventArgs e )
+		{
+			ToolStripButton button = (ToolStripButton)sender;
+			CommandPerformed( new FilterCommand( this, button, button.Checked, !button.Checked, FilterCommand.FilterType.Tag ) );
 		}
 
 		private void button_CheckedChanged( object sender, System.EventArgs e )
@@ -2292,6 +2304,8 @@ namespace Todo
 			this.toolStripSeparator2 = new System.Windows.Forms.ToolStripSeparator( );
 			this.editToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem( );
 			this.deleteActionToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem( );
+			this.removeStartDateToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem( );
+			this.removeDueDateToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem( );
 			this.toolStripSeparator1 = new System.Windows.Forms.ToolStripSeparator( );
 			this.editTagsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem( );
 			this._systemTrayIcon = new System.Windows.Forms.NotifyIcon( this.components );
@@ -2401,6 +2415,8 @@ namespace Todo
             this.toolStripSeparator2,
             this.editToolStripMenuItem,
             this.deleteActionToolStripMenuItem,
+            this.removeStartDateToolStripMenuItem,
+            this.removeDueDateToolStripMenuItem,
             this.toolStripSeparator1,
             this.editTagsToolStripMenuItem} );
 			this.rightClickMenu.Name = "rightClickMenu";
@@ -2447,6 +2463,22 @@ namespace Todo
 			this.deleteActionToolStripMenuItem.Text = "Delete Action";
 			this.deleteActionToolStripMenuItem.Click +=
 				new System.EventHandler( this.deleteActionToolStripMenuItem_Click );
+			// 
+			// removeStartDateToolStripMenuItem
+			// 
+			this.removeStartDateToolStripMenuItem.Name = "removeStartDateToolStripMenuItem";
+			this.removeStartDateToolStripMenuItem.Size = new System.Drawing.Size( 150, 22 );
+			this.removeStartDateToolStripMenuItem.Text = "Remove Start Date";
+			this.removeStartDateToolStripMenuItem.Click +=
+				new System.EventHandler( this.removeStartDateToolStripMenuItem_Click );
+			// 
+			// removeDueDateToolStripMenuItem
+			// 
+			this.removeDueDateToolStripMenuItem.Name = "removeDueDateToolStripMenuItem";
+			this.removeDueDateToolStripMenuItem.Size = new System.Drawing.Size( 150, 22 );
+			this.removeDueDateToolStripMenuItem.Text = "Remove Due Date";
+			this.removeDueDateToolStripMenuItem.Click +=
+				new System.EventHandler( this.removeDueDateToolStripMenuItem_Click );
 			// 
 			// toolStripSeparator1
 			// 
@@ -2560,6 +2592,7 @@ namespace Todo
 			// _textboxFind
 			// 
 			this._textboxFind.Alignment = System.Windows.Forms.ToolStripItemAlignment.Right;
+			this._textboxFind.Control.MinimumSize = new System.Drawing.Size( 100, 0 );
 			this._textboxFind.Name = "_textboxFind";
 			this._textboxFind.Size = new System.Drawing.Size( 100, 25 );
 			this._textboxFind.KeyUp +=

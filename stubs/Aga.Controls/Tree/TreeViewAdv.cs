@@ -536,7 +536,10 @@ namespace Aga.Controls.Tree
 			if (text != _toolTipText)
 			{
 				_toolTipText = text;
-				_toolTip.SetToolTip(this, text);
+				if (text == null)
+					_toolTip.Hide(this);
+				else
+					_toolTip.Show(text, this, point.X, point.Y + 20);
 			}
 		}
 

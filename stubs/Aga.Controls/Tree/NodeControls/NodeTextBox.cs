@@ -67,9 +67,20 @@ namespace Aga.Controls.Tree.NodeControls
 			DrawEventArgs args = GetDrawArgs(node);
 			if (args.BackgroundBrush != null)
 				g.FillRectangle(args.BackgroundBrush, bounds);
+			string text = Convert.ToString(GetValue(node));
 			using (StringFormat format = GetFormat())
 			using (Brush brush = new SolidBrush(args.TextColor))
-				g.DrawString(Convert.ToString(GetValue(node)), args.Font, brush, bounds, format);
+			{
+				g.DrawString(text, args.Font, brush, bounds, format);
+				// libgdiplus draws no strike-out line of its own.
+				if (args.Font.Strikeout && text.Length > 0)
+				{
+					int width = Math.Min(bounds.Width, (int)g.MeasureString(text, args.Font, int.MaxValue, format).Width);
+					int y = bounds.Y + bounds.Height / 2;
+					using (Pen pen = new Pen(args.TextColor))
+						g.DrawLine(pen, bounds.X, y, bounds.X + width, y);
+				}
+			}
 		}
 		#endregion
 
