@@ -26,20 +26,19 @@ namespace Todo
 			{
 				Label label = new Label();
 				label.AutoSize = true;
-				label.MaximumSize = new Size(285, 0);
-				label.Location = new Point(8, y);
+				label.Location = new Point(90, y);
 				label.Text = alert.Reason + ": " + ((Node)alert.Node.Tag).Text;
 				_alertPanel.Controls.Add(label);
 
 				LinkLabel link = new LinkLabel();
 				link.AutoSize = true;
-				link.Location = new Point(300, y);
+				link.Location = new Point(8, y);
 				link.Text = "View Action";
 				link.Tag = alert;
 				link.LinkClicked += new LinkLabelLinkClickedEventHandler(link_LinkClicked);
 				_alertPanel.Controls.Add(link);
 
-				y += Math.Max(label.Height, link.Height) + 12;
+				y += 24;
 			}
 		}
 
@@ -100,7 +99,7 @@ namespace Todo
 			// 
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-			this.ClientSize = new System.Drawing.Size(400, 250);
+			this.ClientSize = new System.Drawing.Size(500, 250);
 			this.Controls.Add(this._alertPanel);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.SizableToolWindow;
 			this.Name = "AlertDisplay";
