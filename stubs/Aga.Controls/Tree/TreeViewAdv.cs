@@ -616,11 +616,15 @@ namespace Aga.Controls.Tree
 			base.OnDragLeave(e);
 		}
 
+		/// <summary>
+		/// A drop lands only on a row; one on empty space is ignored.
+		/// </summary>
 		protected override void OnDragDrop(DragEventArgs drgevent)
 		{
 			_dragOver = false;
 			Invalidate();
-			base.OnDragDrop(drgevent);
+			if (_dropPosition.Node != null)
+				base.OnDragDrop(drgevent);
 		}
 		#endregion
 
