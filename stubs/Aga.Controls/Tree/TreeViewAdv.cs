@@ -311,10 +311,10 @@ namespace Aga.Controls.Tree
 			return Rectangle.Empty;
 		}
 
-		private NodeControl GetControlAt(TreeNodeAdv node, Point point, out Rectangle bounds)
+		private NodeControl GetControlAt(KeyValuePair<TreeNodeAdv, Rectangle> row, Point point, out Rectangle bounds)
 		{
 			bounds = Rectangle.Empty;
-			foreach (KeyValuePair<NodeControl, Rectangle> rect in GetControlRects(node, GetRowBounds(node)))
+			foreach (KeyValuePair<NodeControl, Rectangle> rect in GetControlRects(row.Key, row.Value))
 			{
 				if (rect.Value.Contains(point))
 				{
@@ -335,12 +335,19 @@ namespace Aga.Controls.Tree
 		/// </summary>
 		public TreeNodeAdv GetNodeAt(Point point)
 		{
-			if (point.Y < ColumnHeaderHeight)
-				return null;
-			foreach (KeyValuePair<TreeNodeAdv, Rectangle> row in GetRows())
-				if (row.Value.Contains(point))
-					return row.Key;
-			return null;
+			return GetRowAt(point).Key;
+		}
+
+		/// <summary>
+		/// The row at a point with its bounds; a null node on the header or empty space.
+		/// </summary>
+		private KeyValuePair<TreeNodeAdv, Rectangle> GetRowAt(Point point)
+		{
+			if (point.Y >= ColumnHeaderHeight)
+				foreach (KeyValuePair<TreeNodeAdv, Rectangle> row in GetRows())
+					if (row.Value.Contains(point))
+						return row;
+			return new KeyValuePair<TreeNodeAdv, Rectangle>();
 		}
 
 		/// <summary>
@@ -458,13 +465,14 @@ namespace Aga.Controls.Tree
 		{
 			Focus();
 			_mouseDownNode = null;
-			TreeNodeAdv node = GetNodeAt(e.Location);
+			KeyValuePair<TreeNodeAdv, Rectangle> pressed = GetRowAt(e.Location);
+			TreeNodeAdv node = pressed.Key;
 			if (node == null)
 			{
 				if (e.Y >= ColumnHeaderHeight)
 					SelectedNode = null;
 			}
-			else if (e.Button == MouseButtons.Left && node.Children.Count > 0 && GetGlyphBounds(node, GetRowBounds(node)).Contains(e.Location))
+			else if (e.Button == MouseButtons.Left && node.Children.Count > 0 && GetGlyphBounds(node, pressed.Value).Contains(e.Location))
 				node.IsExpanded = !node.IsExpanded;
 			else
 			{
@@ -524,11 +532,12 @@ namespace Aga.Controls.Tree
 		private void UpdateToolTip(Point point)
 		{
 			string text = null;
-			TreeNodeAdv node = ShowNodeToolTips ? GetNodeAt(point) : null;
+			KeyValuePair<TreeNodeAdv, Rectangle> row = ShowNodeToolTips ? GetRowAt(point) : new KeyValuePair<TreeNodeAdv, Rectangle>();
+			TreeNodeAdv node = row.Key;
 			if (node != null)
 			{
 				Rectangle bounds;
-				NodeTextBox textBox = GetControlAt(node, point, out bounds) as NodeTextBox;
+				NodeTextBox textBox = GetControlAt(row, point, out bounds) as NodeTextBox;
 				if (textBox != null && textBox.DisplayHiddenContentInToolTip && textBox.MeasureWidth(node) > bounds.Width)
 					text = textBox.ToolTipProvider == null ? Convert.ToString(textBox.GetValue(node))
 						: textBox.ToolTipProvider.GetToolTip(node, textBox);
@@ -563,11 +572,12 @@ namespace Aga.Controls.Tree
 
 		private void FireControlEvent(MouseEventArgs e, bool doubleClick)
 		{
-			TreeNodeAdv node = GetNodeAt(e.Location);
+			KeyValuePair<TreeNodeAdv, Rectangle> row = GetRowAt(e.Location);
+			TreeNodeAdv node = row.Key;
 			if (node == null)
 				return;
 			Rectangle bounds;
-			NodeControl control = GetControlAt(node, e.Location, out bounds);
+			NodeControl control = GetControlAt(row, e.Location, out bounds);
 			if (control == null)
 				return;
 			if (doubleClick)
@@ -591,11 +601,11 @@ namespace Aga.Controls.Tree
 		protected override void OnDragOver(DragEventArgs drgevent)
 		{
 			Point point = PointToClient(new Point(drgevent.X, drgevent.Y));
-			TreeNodeAdv node = GetNodeAt(point);
-			_dropPosition.Node = node;
-			if (node != null)
+			KeyValuePair<TreeNodeAdv, Rectangle> target = GetRowAt(point);
+			_dropPosition.Node = target.Key;
+			if (target.Key != null)
 			{
-				Rectangle row = GetRowBounds(node);
+				Rectangle row = target.Value;
 				int quarter = row.Height / 4;
 				if (point.Y < row.Top + quarter)
 					_dropPosition.Position = NodePosition.Before;
