@@ -1262,8 +1262,8 @@ namespace Todo
 		}
 
 		/// <summary>
-		/// Moves the dragged nodes and records one MoveCommand. Nodes that would become their own
-		/// descendant are skipped in both branches.
+		/// Moves the dragged nodes and records one MoveCommand when any of them moved. Nodes that
+		/// would become their own descendant are skipped in both branches.
 		/// </summary>
 		private void viewTree_DragDrop( object sender, DragEventArgs e )
 		{
@@ -1368,7 +1368,8 @@ namespace Todo
 				}
 			}
 
-			CommandPerformed( new MoveCommand( this, nodes, oldParent, oldParents, indices, newIndices ) );
+			if ( nodes.Count > 0 )
+				CommandPerformed( new MoveCommand( this, nodes, oldParent, oldParents, indices, newIndices ) );
 
 			tree.EndUpdate( );
 		}
@@ -1413,7 +1414,8 @@ namespace Todo
 			CommandPerformed( new EditDateCommand( this, nodesEdited, oldDates, DateTime.MinValue, false ) );
 
 			Changed( false );
-			_duePick.Dispose( );
+			// Mono's LinkLabel repaints itself after Click returns, so the picker closes after.
+			BeginInvoke( new MethodInvoker( _duePick.Dispose ) );
 		}
 
 		private void _datePick_Deactivate( object sender, EventArgs e )
@@ -1479,7 +1481,8 @@ namespace Todo
 			CommandPerformed( new EditDateCommand( this, nodesEdited, oldDates, DateTime.MinValue, true ) );
 
 			Changed( false );
-			_beginPick.Dispose( );
+			// Mono's LinkLabel repaints itself after Click returns, so the picker closes after.
+			BeginInvoke( new MethodInvoker( _beginPick.Dispose ) );
 			this.Refresh( );
 		}
 
@@ -1839,6 +1842,10 @@ namespace Todo
 				else if ( result == DialogResult.Cancel )
 					e.Cancel = true;
 			}
+			// Mono otherwise finalizes a visible tray icon after the display has closed, and the
+			// process does not end.
+			if ( !e.Cancel )
+				_systemTrayIcon.Visible = false;
 		}
 
 		private void _textboxFind_KeyUp( object sender, KeyEventArgs e )

@@ -435,14 +435,6 @@ namespace Todo.Tests
 		}
 
 		#region Helpers
-		private void Drop(Node node, NodePosition position, Node target)
-		{
-			Tree.DropPosition.Node = Tree.FindNodeByTag(target);
-			Tree.DropPosition.Position = position;
-			DataObject data = new DataObject(new TreeNodeAdv[] { Tree.FindNodeByTag(node) });
-			Call("viewTree_DragDrop", Tree, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move));
-		}
-
 		private static bool WaitFor(Func<bool> condition)
 		{
 			for (int i = 0; i < 60 && !condition(); i++)

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Aga.Controls.Tree;
 using Xunit;
@@ -7,8 +8,8 @@ using Xunit;
 namespace Todo.Tests
 {
 	/// <summary>
-	/// The rules the jobs rest on: which actions each filter keeps, and a notes file that fails
-	/// to load.
+	/// The rules the jobs rest on: which actions each filter keeps, a notes file that fails to
+	/// load, and the edges of Find, the date picker and drag and drop.
 	/// </summary>
 	public class RuleTests : TodoTestBase
 	{
@@ -67,6 +68,60 @@ namespace Todo.Tests
 			Answering("OK", () => Start());
 
 			Assert.Equal("Kept", Model.Nodes.Single().Text);
+		}
+
+		[Fact]
+		public void FindMatchingNothingTwiceShowsTheMessageOnceAndClearingBringsTheTreeBack()
+		{
+			Start(Note("A"));
+			ToolStripTextBox find = Get<ToolStripTextBox>("_textboxFind");
+
+			foreach (string text in new[] { "q", "qq" })
+			{
+				find.Text = text;
+				Call("_textboxFind_KeyUp", find, new KeyEventArgs(Keys.Q));
+			}
+			Assert.Equal(new[] { "A", "There are no actions that match those filters." }, Model.Nodes.Select(n => n.Text));
+
+			find.Text = "";
+			Call("_textboxFind_KeyUp", find, new KeyEventArgs(Keys.Back));
+			Assert.Equal("A", Model.Nodes.Single().Text);
+			Assert.True(Tree.Enabled && Shown(Top(0)));
+		}
+
+		[Fact]
+		public void ClickingTheDatePickersNoneClosesItAndKeepsRunning()
+		{
+			Start(Note("A", due: Today));
+			Select(Top(0));
+			Call("_dueDate_OnMouseClick", null, MouseOn(Tree.FindNodeByTag(Top(0)), MouseButtons.Left));
+			NodeDateTimePicker picker = Get<NodeDateTimePicker>("_duePick");
+			Application.DoEvents();
+			MouseEventArgs click = new MouseEventArgs(MouseButtons.Left, 1, 3, picker.NoDate.Height / 2, 0);
+
+			// Mono raises Click between the mouse going down and up, then repaints the link.
+			foreach (string name in new[] { "OnMouseDown", "OnClick", "OnMouseUp" })
+				typeof(LinkLabel).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(picker.NoDate, new object[] { click });
+			Application.DoEvents();
+
+			Assert.Equal(DateTime.MinValue, Top(0).DueDate);
+			Assert.True(picker.IsDisposed);
+			Undo();
+			Assert.Equal(Today, Top(0).DueDate);
+		}
+
+		[Fact]
+		public void ADropOnTheDraggedActionItselfRecordsNothing()
+		{
+			Start(Note("A"));
+			Select(Top(0));
+			Click("onHoldToolStripMenuItem_Click");
+
+			Drop(Top(0), NodePosition.Inside, Top(0));
+			Undo();
+
+			Assert.Equal("A", Model.Nodes.Single().Text);
+			Assert.Equal(2, Top(0).Status);
 		}
 
 		private string ShownTexts()

@@ -124,6 +124,14 @@ namespace Todo.Tests
 			return new TreeNodeAdvMouseEventArgs(new MouseEventArgs(button, 1, 10, 10, 0), node);
 		}
 
+		protected void Drop(Node node, NodePosition position, Node target)
+		{
+			Tree.DropPosition.Node = Tree.FindNodeByTag(target);
+			Tree.DropPosition.Position = position;
+			DataObject data = new DataObject(new TreeNodeAdv[] { Tree.FindNodeByTag(node) });
+			Call("viewTree_DragDrop", Tree, new DragEventArgs(data, 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move));
+		}
+
 		protected void Undo()
 		{
 			Click("undoToolStripMenuItem_Click");

@@ -193,8 +193,13 @@ namespace Aga.Controls.Tree
 				_owner = owner;
 			}
 
+			/// <summary>
+			/// A node already in this collection moves to the given place.
+			/// </summary>
 			protected override void InsertItem(int index, Node item)
 			{
+				if (item._parent == _owner && IndexOf(item) < index)
+					index--;
 				if (item._parent != null)
 					item._parent.Nodes.Remove(item);
 				item._parent = _owner;
