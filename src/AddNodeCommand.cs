@@ -31,8 +31,9 @@ namespace Todo
 		#endregion
 
 		/// <summary>
-		/// Option 1 adds a sibling of each selected node, 2 a child; with nothing selected a
-		/// top-level action is added. The selection is copied now so redo uses the same targets.
+		/// Option 1 adds a sibling of each selected node, 2 a child; with nothing selected, or with
+		/// option 0, a top-level action is added. The selection is copied now so redo uses the same
+		/// targets.
 		/// </summary>
 		public AddNodeCommand(Todo todo, int option)
 		{
@@ -66,7 +67,8 @@ namespace Todo
 		}
 
 		/// <summary>
-		/// Goes through process of redoing any adds.
+		/// Goes through process of redoing any adds. Do puts back the nodes that undo took away,
+		/// so later commands that hold them still apply.
 		/// </summary>
 		public override void Redo()
 		{
@@ -83,20 +85,19 @@ namespace Todo
 
 			_done = true;
 
-			if (_selectedNodes.Count > 0)
+			if (_selectedNodes.Count > 0 && _option != 0)
 			{
 				int i = 0;
+				TreeNodeAdv[] undoneNodes = _addedNodes;
 				_addedNodes = new TreeNodeAdv[_selectedNodes.Count];
 				TreeNodeAdv tnaTemp = null;
 
 				foreach (TreeNodeAdv tnAdv in _selectedNodes)
 				{
 					Node tn = (Node)tnAdv.Tag;
-					Node tnNew = new Node("New Action.", (int)NodeStatus.NotYetStarted);
+					Node tnNew = undoneNodes == null ? new Node("New Action.", (int)NodeStatus.NotYetStarted) : (Node)undoneNodes[i].Tag;
 					_todo.SetImage(tnNew);
 
-					// Any other option with a selection adds nothing to the model, and the lookup
-					// below finds no tree node.
 					switch (_option) 
 					{
 						case 1:
@@ -140,7 +141,7 @@ namespace Todo
 			}
 			else
 			{
-				Node tn = new Node("New Action.", (int)NodeStatus.NotYetStarted);
+				Node tn = _addedNodes == null ? new Node("New Action.", (int)NodeStatus.NotYetStarted) : (Node)_addedNodes[0].Tag;
 				_todo.SetImage(tn);
 				_todo._model.Nodes.Add(tn);
 

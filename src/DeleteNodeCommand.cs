@@ -95,9 +95,14 @@ namespace Todo
         /// </summary>
         public override void Undo()
         {
-            // Reinserted in stored order; indexes were taken before any removal, so selection
-            // order affects where siblings land.
-            for (int i = 0; i < _deletedNodeParents.Length; i++)
+            // Indexes were taken before any removal, so siblings are reinserted from the lowest
+            // index up, whatever order they were selected in; each then lands at its old index.
+            int[] order = new int[_indexs.Length];
+            for (int j = 0; j < order.Length; j++)
+                order[j] = j;
+            Array.Sort((int[])_indexs.Clone(), order);
+
+            foreach (int i in order)
             {
                 // A parent with no tag is the root, whose children live in the model's top-level
                 // list.

@@ -408,8 +408,9 @@ namespace Todo
 
 		/// <summary>
 		/// Reads the XML tree written by Save or CreateFile. If the file is missing it writes the
-		/// tutorial file and calls itself once more, so the result covers both steps. Any read
-		/// error shows a message and leaves the nodes loaded so far in the model.
+		/// tutorial file and, once that is written, calls itself once more, so the result covers
+		/// both steps. Any read error shows a message and leaves the nodes loaded so far in the
+		/// model.
 		/// </summary>
 		private bool LoadFile( )
 		{
@@ -560,8 +561,7 @@ namespace Todo
 			}
 			else
 			{
-				success &= CreateFile( );
-				success &= LoadFile( );
+				success &= CreateFile( ) && LoadFile( );
 			}
 
 			// EndUpdate runs even after a read error, so the tree is never left frozen.
@@ -576,9 +576,10 @@ namespace Todo
 			// empty undo stack can later count as saved.
 			_neverSaved = _undo.Count == 0;
 
-			XmlTextWriter fileWriter = new XmlTextWriter( Settings.NotesFile, new System.Text.UTF8Encoding( ) );
+			XmlTextWriter fileWriter = null;
 			try
 			{
+				fileWriter = new XmlTextWriter( Settings.NotesFile, new System.Text.UTF8Encoding( ) );
 				fileWriter.Formatting = System.Xml.Formatting.Indented;
 				fileWriter.WriteStartDocument( );
 				fileWriter.WriteStartElement( "Notes" );
@@ -593,7 +594,8 @@ namespace Todo
 			}
 			finally
 			{
-				fileWriter.Close( );
+				if ( fileWriter != null )
+					fileWriter.Close( );
 			}
 
 			// A failed save passes false, which keeps or adds the "*" so the close prompt still
@@ -648,9 +650,10 @@ namespace Todo
 		{
 			bool success = true;
 
-			XmlTextWriter fileWriter = new XmlTextWriter( Settings.NotesFile, new System.Text.UTF8Encoding( ) );
+			XmlTextWriter fileWriter = null;
 			try
 			{
+				fileWriter = new XmlTextWriter( Settings.NotesFile, new System.Text.UTF8Encoding( ) );
 				fileWriter.Formatting = System.Xml.Formatting.Indented;
 				fileWriter.WriteStartDocument( );
 				fileWriter.WriteStartElement( "Notes" );
@@ -897,7 +900,8 @@ namespace Todo
 			}
 			finally
 			{
-				fileWriter.Close( );
+				if ( fileWriter != null )
+					fileWriter.Close( );
 			}
 
 			return success;
@@ -1177,6 +1181,12 @@ namespace Todo
 				ToolStripTextBox textBox = (ToolStripTextBox)editTagsToolStripMenuItem.DropDown.Items[editTagsToolStripMenuItem.DropDown.Items.Count - 1];
 				ToolStripMenuItem item = CreateNewTagItem( textBox.Text.Trim( ) );
 				textBox.Clear( );
+				// An empty name, or the name of a tag already in the menu, makes no new tag.
+				if ( item.Text.Length == 0 )
+					return;
+				foreach ( ToolStripItem tagItem in editTagsToolStripMenuItem.DropDown.Items )
+					if ( tagItem is ToolStripMenuItem && tagItem.Text == item.Text )
+						return;
 				editTagsToolStripMenuItem.DropDown.Items.Insert( editTagsToolStripMenuItem.DropDown.Items.Count - 1, item );
 				item.CheckState = CheckState.Checked;
 				_tagBar.Items.Add( CreateNewTagButton( item.Text ) );
@@ -1271,6 +1281,13 @@ namespace Todo
 			tree.BeginUpdate( );
 
 			TreeNodeAdv[] nodesToMove = (TreeNodeAdv[])e.Data.GetData( typeof( TreeNodeAdv[] ) );
+
+			// Data from outside the tree, or a drop on no row, moves nothing.
+			if ( nodesToMove == null || tree.DropPosition.Node == null )
+			{
+				tree.EndUpdate( );
+				return;
+			}
 
 			Node newParent = tree.DropPosition.Node.Tag as Node;
 			ArrayList nodes = new ArrayList( nodesToMove.Length );

@@ -30,6 +30,10 @@ namespace Todo.Tests
 			Assert.Equal(7, Model.Nodes.Count);
 			Assert.Equal("Step 1.  Create an action", Top(0).Text);
 			Assert.True(Shown(Top(6)));
+
+			Settings.NotesFile = Path.Combine(Folder, "missing", "notes.xml");
+			Answering("OK", () => Start());
+			Assert.Empty(Model.Nodes);
 		}
 
 		[Fact]
@@ -56,7 +60,13 @@ namespace Todo.Tests
 			Click("newNoteToolStripMenuItem_Click");
 
 			Assert.Equal("New Action.", Top(0).Nodes[1].Text);
-			Assert.Single(Tree.Controls.OfType<TextBox>());
+			Tree.Controls.OfType<TextBox>().Single().Text = "Buy milk";
+			Get<NodeTextBox>("_nodeTextBox").EndEdit(true);
+			Undo();
+			Undo();
+			Redo();
+			Redo();
+			Assert.Equal("Buy milk", Top(0).Nodes[1].Text);
 
 			Tree.SelectedNode = null;
 			Call("viewTree_MouseDoubleClick", Tree, new MouseEventArgs(MouseButtons.Left, 2, 10, Tree.ClientSize.Height - 5, 0));
@@ -96,7 +106,7 @@ namespace Todo.Tests
 		[Fact]
 		public void DeleteRemovesTheSelectionAfterAskingAndUndoPutsItBack()
 		{
-			Start(Note("A"), Note("B"), Note("C"));
+			Todo todo = Start(Note("A"), Note("B"), Note("C"));
 			Select(Top(1), Top(2));
 			Settings.ConfirmOnDelete = true;
 
@@ -110,6 +120,11 @@ namespace Todo.Tests
 			Undo();
 			Assert.Equal(new[] { "A", "B", "C" }, Model.Nodes.Select(n => n.Text));
 			Assert.NotNull(Tree.FindNodeByTag(Top(2)));
+
+			DeleteNodeCommand lowerFirst = new DeleteNodeCommand(todo, new[] { Tree.FindNodeByTag(Top(2)), Tree.FindNodeByTag(Top(1)) });
+			lowerFirst.Redo();
+			lowerFirst.Undo();
+			Assert.Equal(new[] { "A", "B", "C" }, Model.Nodes.Select(n => n.Text));
 		}
 
 		[Fact]
@@ -208,6 +223,14 @@ namespace Todo.Tests
 			Assert.All(Model.Nodes, n => Assert.DoesNotContain(",work,", n.Tags));
 			Undo();
 			Assert.All(Model.Nodes, n => Assert.Equal(",work,", n.Tags));
+
+			foreach (string typed in new[] { "\r\n", "work\r\n" })
+			{
+				box.Text = typed;
+				Call("textBox_KeyUp", box, new KeyEventArgs(Keys.Return));
+			}
+			Assert.All(Model.Nodes, n => Assert.Equal(",work,", n.Tags));
+			Assert.Single(Get<ToolStrip>("_tagBar").Items.OfType<ToolStripButton>());
 		}
 
 		[Fact]
@@ -287,6 +310,10 @@ namespace Todo.Tests
 			Assert.Equal(new[] { "B1", "A", "B", "C" }, Model.Nodes.Select(n => n.Text));
 			Drop(Top(1), NodePosition.After, Top(3));
 			Assert.Equal(new[] { "B1", "B", "C", "A" }, Model.Nodes.Select(n => n.Text));
+
+			Tree.DropPosition.Node = Tree.FindNodeByTag(Top(0));
+			Call("viewTree_DragDrop", Tree, new DragEventArgs(new DataObject("text"), 0, 0, 0, DragDropEffects.Move, DragDropEffects.Move));
+			Assert.Equal(new[] { "B1", "B", "C", "A" }, Model.Nodes.Select(n => n.Text));
 		}
 
 		[Fact]
@@ -317,11 +344,15 @@ namespace Todo.Tests
 			Click("actionToolStripMenuItem_Click");
 			Click("saveToolStripMenuItem_Click");
 
-			Start();
+			Todo todo = Start();
 			Node a = Top(0);
 			Assert.Equal(new object[] { "A", 1, ",t,", due, Today }, new object[] { a.Text, a.Status, a.Tags, a.DueDate, a.BeginDate });
 			Assert.Equal(new object[] { "A1", 3, "A11", 5 }, new object[] { a.Nodes[0].Text, a.Nodes[0].Status, a.Nodes[0].Nodes[0].Text, a.Nodes[0].Nodes[0].Status });
 			Assert.Equal(new object[] { "B", 2, DateTime.MinValue }, new object[] { Top(1).Text, Top(1).Status, Top(1).CompletedDate });
+
+			Settings.NotesFile = Path.Combine(Folder, "missing", "notes.xml");
+			Answering("OK", () => Click("saveToolStripMenuItem_Click"));
+			Assert.EndsWith("*", todo.Text);
 		}
 
 		[Fact]
