@@ -69,9 +69,7 @@ namespace Todo
 			// Only one alert window at a time; a second click brings the existing one forward.
 			if (_alertDisplay == null)
 			{
-				Todo temp = (Todo)this.Parent.FindForm();
-
-				_alertDisplay = new AlertDisplay(_alerts, temp);
+				_alertDisplay = new AlertDisplay(_alerts, (Todo)Parent.FindForm());
 				_alertDisplay.Show();
 				// Clearing the field on dispose lets the next click open a fresh window instead of
 				// focusing a disposed one.

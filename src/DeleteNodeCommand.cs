@@ -82,7 +82,7 @@ namespace Todo
 			// Expands the first parent and scrolls before detaching, so the removed spot stays in
 			// view; assumes at least one node.
 			_deletedNodeParents[0].ExpandThisAndParents();
-			_todo.viewTree.ScrollTo(_todo.viewTree.FindNodeByTag(((Node)_deletedNodes[0].Tag)));
+			_todo.viewTree.ScrollTo(_todo.viewTree.FindNodeByTag(_deletedNodes[0].Tag));
 
 			// Setting Parent to null detaches a node from the model, taking its subtree with it.
 			foreach (TreeNodeAdv tA in _deletedNodes)
@@ -113,7 +113,7 @@ namespace Todo
             }
 
             _deletedNodeParents[0].ExpandThisAndParents();
-            _todo.viewTree.ScrollTo(_todo.viewTree.FindNodeByTag(((Node)_deletedNodes[0].Tag)));
+            _todo.viewTree.ScrollTo(_todo.viewTree.FindNodeByTag(_deletedNodes[0].Tag));
         }
 	}
 }

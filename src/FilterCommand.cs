@@ -37,8 +37,7 @@ namespace Todo
 				case FilterType.Tag:
 					// For Tag, the actor must be a ToolStripButton and both values must be boxed
 					// bools, or the cast throws.
-					ToolStripButton temp = (ToolStripButton)_actor;
-					temp.Checked = (bool)_newValue;
+					((ToolStripButton)_actor).Checked = (bool)_newValue;
 					break;
 			}
 
@@ -50,8 +49,7 @@ namespace Todo
 			switch (_type)
 			{
 				case FilterType.Tag:
-					ToolStripButton temp = (ToolStripButton)_actor;
-					temp.Checked = (bool)_oldValue;
+					((ToolStripButton)_actor).Checked = (bool)_oldValue;
 					break;
 			}
 

@@ -14,7 +14,6 @@ using Utility;
 
 namespace Todo
 {
-	//Todo.cs
 	public class Todo : Form
 	{
 		internal const string DEFAULT_NEW_ACTION_TEXT = "New Action.";
@@ -159,7 +158,6 @@ namespace Todo
 			_nodeTextBox.DisplayHiddenContentInToolTip = true;
 			_nodeTextBox.ToolTipProvider = new NodeToolTip( );
 			_nodeTextBox.LabelChanging += new EventHandler<LabelChangedEventArgs>( _nodeTextBox_LabelChanging );
-			IToolTipProvider tip = _nodeTextBox.ToolTipProvider;
 			_nodeTextBox.Trimming = StringTrimming.EllipsisCharacter;
 			viewTree.NodeControls.Add( _nodeTextBox );
 
@@ -469,7 +467,7 @@ namespace Todo
 										// as ",home,work,", so splitting gives empty pieces that
 										// are skipped. Each distinct tag is gathered once for the
 										// menu and the tag bar.
-										string tagsString = Convert.ToString( fileReader.Value ).Trim( );
+										string tagsString = fileReader.Value.Trim( );
 										if ( !string.IsNullOrEmpty( tagsString ) )
 										{
 											string[] tagsArray = tagsString.Split( ',' );
@@ -622,10 +620,10 @@ namespace Todo
 					if ( !( n == _noNode ) )
 					{
 						fileWriter.WriteStartElement( "Note" );
-						fileWriter.WriteElementString( "BeginDate", string.Concat( n.BeginDate ) );
-						fileWriter.WriteElementString( "DueDate", string.Concat( n.DueDate ) );
-						fileWriter.WriteElementString( "CompletedDate", string.Concat( n.CompletedDate ) );
-						fileWriter.WriteElementString( "Status", string.Concat( n.Status ) );
+						fileWriter.WriteElementString( "BeginDate", n.BeginDate.ToString( ) );
+						fileWriter.WriteElementString( "DueDate", n.DueDate.ToString( ) );
+						fileWriter.WriteElementString( "CompletedDate", n.CompletedDate.ToString( ) );
+						fileWriter.WriteElementString( "Status", n.Status.ToString( ) );
 						fileWriter.WriteElementString( "Tags", n.Tags );
 						fileWriter.WriteElementString( "Text", n.Text );
 						success &= WriteNotes( fileWriter, n.Nodes );
@@ -711,7 +709,7 @@ namespace Todo
 				// Step 3 Description
 				fileWriter.WriteStartElement( "Note" );
 				fileWriter.WriteElementString( "Status", "2" );
-				fileWriter.WriteElementString( "DueDate", string.Concat( DateTime.Today.AddDays( 1 ).Date ) );
+				fileWriter.WriteElementString( "DueDate", DateTime.Today.AddDays( 1 ).Date.ToString( ) );
 				fileWriter.WriteElementString( "Text", "Change the due date of this action by clicking the date on the right." );
 				fileWriter.WriteEndElement( );
 
@@ -846,14 +844,14 @@ namespace Todo
 				// Step 6.1 (Alert icon)
 				fileWriter.WriteStartElement( "Note" );
 				fileWriter.WriteElementString( "Status", "2" );
-				fileWriter.WriteElementString( "DueDate", "" + DateTime.Today.AddDays( -1 ) );
+				fileWriter.WriteElementString( "DueDate", DateTime.Today.AddDays( -1 ).ToString( ) );
 				fileWriter.WriteElementString( "Text", "Click the yellow icon in the lower right corner to display the alerts." );
 				fileWriter.WriteEndElement( );
 
 				// Step 6.1 Description
 				fileWriter.WriteStartElement( "Note" );
 				fileWriter.WriteElementString( "Status", "2" );
-				fileWriter.WriteElementString( "DueDate", "" + DateTime.Today.AddDays( -1 ) );
+				fileWriter.WriteElementString( "DueDate", DateTime.Today.AddDays( -1 ).ToString( ) );
 				fileWriter.WriteElementString( "Text", "An alert is created for every action or next action that is overdue." );
 				fileWriter.WriteEndElement( );
 
@@ -1263,7 +1261,7 @@ namespace Todo
 		private void viewTree_ItemDrag( object sender, ItemDragEventArgs e )
 		{
 			TreeViewAdv tree = sender as TreeViewAdv;
-			DragDropEffects effect = tree.DoDragDrop( e.Item, DragDropEffects.Move );
+			tree.DoDragDrop( e.Item, DragDropEffects.Move );
 		}
 
 		private void viewTree_DragEnter( object sender, DragEventArgs e )
@@ -1317,10 +1315,10 @@ namespace Todo
 						indices.Add( node.Index + modifier );
 						oldParents.Add( node.Parent );
 						Changed( false );
-						( node.Tag as Node ).Parent = newParent;
-						SetHeight( (Node)node.Tag, node );
+						n.Parent = newParent;
+						SetHeight( n, node );
 						isExpanded = true;
-						newIndices.Add( ( node.Tag as Node ).Index );
+						newIndices.Add( n.Index );
 						modifier++;
 					}
 				}
@@ -1349,13 +1347,12 @@ namespace Todo
 						nodes.Add( node );
 						oldParents.Add( node.Parent );
 						indices.Add( node.Index + modifier );
-						( node.Tag as Node ).Parent = null;
+						n.Parent = null;
 						modifier++;
 					}
 				}
 
-				int index = -1;
-				index = oldPar.Nodes.IndexOf( nextNode );
+				int index = oldPar.Nodes.IndexOf( nextNode );
 
 				foreach ( TreeNodeAdv node in nodesToMove )
 				{
@@ -1381,7 +1378,7 @@ namespace Todo
 						}
 						newIndices.Add( n.Index );
 					}
-					SetHeight( (Node)node.Tag, node );
+					SetHeight( n, node );
 				}
 			}
 
@@ -1426,7 +1423,7 @@ namespace Todo
 				oldDates[i] = n.DueDate;
 				++i;
 
-				( tna.Tag as Node ).DueDate = DateTime.MinValue;
+				n.DueDate = DateTime.MinValue;
 			}
 			CommandPerformed( new EditDateCommand( this, nodesEdited, oldDates, DateTime.MinValue, false ) );
 
@@ -1490,7 +1487,7 @@ namespace Todo
 				oldDates[i] = n.BeginDate;
 				++i;
 
-				( tna.Tag as Node ).BeginDate = DateTime.MinValue;
+				n.BeginDate = DateTime.MinValue;
 				// Heights are recomputed because the start date controls hiding when
 				// HideActionsUntilStartDate is on.
 				SetHeight( n, tna );
@@ -1769,7 +1766,7 @@ namespace Todo
 			#endregion
 
 			#region Highlight
-			if ( n.Highlighted && !( ( sender as NodeTextBox ).IsDate ) )
+			if ( n.Highlighted && !node.IsDate )
 			{
 				e.BackgroundBrush = Settings.HighlightBrush;
 				if ( e.Node.Level == 1 )
@@ -1784,7 +1781,7 @@ namespace Todo
 			#endregion
 
 			#region Tags
-			if ( ( sender as NodeTextBox ).IsTags )
+			if ( node.IsTags )
 			{
 				if ( e.Node.Level == 1 )
 				{
@@ -2261,7 +2258,7 @@ namespace Todo
 		private bool ConfirmDeletes( bool isSelected )
 		{
 			bool confirm = true;
-			if ( ( Settings.ConfirmOnDelete ) )
+			if ( Settings.ConfirmOnDelete )
 			{
 				string message = "Are you sure you want to delete ";
 				if ( isSelected )
