@@ -95,7 +95,7 @@ namespace Todo
 				foreach (TreeNodeAdv tnAdv in _selectedNodes)
 				{
 					Node tn = (Node)tnAdv.Tag;
-					Node tnNew = undoneNodes == null ? new Node("New Action.", (int)NodeStatus.NotYetStarted) : (Node)undoneNodes[i].Tag;
+					Node tnNew = undoneNodes == null ? new Node(Todo.DEFAULT_NEW_ACTION_TEXT, (int)NodeStatus.NotYetStarted) : (Node)undoneNodes[i].Tag;
 					_todo.SetImage(tnNew);
 
 					switch (_option) 
@@ -141,7 +141,7 @@ namespace Todo
 			}
 			else
 			{
-				Node tn = _addedNodes == null ? new Node("New Action.", (int)NodeStatus.NotYetStarted) : (Node)_addedNodes[0].Tag;
+				Node tn = _addedNodes == null ? new Node(Todo.DEFAULT_NEW_ACTION_TEXT, (int)NodeStatus.NotYetStarted) : (Node)_addedNodes[0].Tag;
 				_todo.SetImage(tn);
 				_todo._model.Nodes.Add(tn);
 

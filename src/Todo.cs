@@ -382,19 +382,19 @@ namespace Todo
 		{
 			switch ( n.Status )
 			{
-				case 1:
+				case (int)NodeStatus.NotYetStarted:
 				n.Image = next;
 				break;
 
-				case 2:
+				case (int)NodeStatus.Started:
 				n.Image = action;
 				break;
 
-				case 3:
+				case (int)NodeStatus.Waiting:
 				n.Image = hold;
 				break;
 
-				case 4:
+				case (int)NodeStatus.Completed:
 				n.Image = done;
 				break;
 
@@ -1557,7 +1557,7 @@ namespace Todo
 				currentNode.Status = newStatus;
 				SetImage( currentNode );
 
-				if ( currentNode.Status == 4 )
+				if ( currentNode.Status == (int)NodeStatus.Completed )
 					currentNode.CompletedDate = DateTime.Today;
 				else
 					currentNode.CompletedDate = DateTime.MinValue;
@@ -1569,22 +1569,22 @@ namespace Todo
 
 		private void nextActionToolStripMenuItem_Click( object sender, System.EventArgs e )
 		{
-			IconMenuItemClick( 1 );
+			IconMenuItemClick( (int)NodeStatus.NotYetStarted );
 		}
 
 		private void actionToolStripMenuItem_Click( object sender, System.EventArgs e )
 		{
-			IconMenuItemClick( 2 );
+			IconMenuItemClick( (int)NodeStatus.Started );
 		}
 
 		private void onHoldToolStripMenuItem_Click( object sender, System.EventArgs e )
 		{
-			IconMenuItemClick( 3 );
+			IconMenuItemClick( (int)NodeStatus.Waiting );
 		}
 
 		private void doneToolStripMenuItem_Click( object sender, System.EventArgs e )
 		{
-			IconMenuItemClick( ( 4 ) );
+			IconMenuItemClick( (int)NodeStatus.Completed );
 		}
 
 		private void somedToolStripMenuItem_Click( object sender, System.EventArgs e )
@@ -1703,7 +1703,7 @@ namespace Todo
 			// set the text color and font for every column in every level
 			if ( e.Node.Level == 1 )
 			{
-				if ( n.Status == 4 )
+				if ( n.Status == (int)NodeStatus.Completed )
 				{
 					e.Font = Settings.Level0FontDone;
 					e.TextColor = Settings.Level0ColorDone;
@@ -1736,7 +1736,7 @@ namespace Todo
 
 			else
 			{
-				if ( n.Status == 4 )
+				if ( n.Status == (int)NodeStatus.Completed )
 				{
 					e.Font = Settings.DefaultFontDone;
 					e.TextColor = Settings.DefaultColorDone;
@@ -2083,30 +2083,30 @@ namespace Todo
 				return true;
 
 				case 1:
-				if ( n.Status == 1 )
+				if ( n.Status == (int)NodeStatus.NotYetStarted )
 					return true;
-				else if ( n.Status == 2 )
+				else if ( n.Status == (int)NodeStatus.Started )
 					return parentShouldBeUnfilteredByAction;
 				else
 					return false;
 
 				case 2:
-				if ( n.Status == 4 )
+				if ( n.Status == (int)NodeStatus.Completed )
 					return true;
 				return parentShouldBeUnfilteredByAction;
 
 				case 3:
-				if ( n.Status == 1 )
+				if ( n.Status == (int)NodeStatus.NotYetStarted )
 					return true;
-				else if ( n.Status == 2 && tna.Level == 1 )
+				else if ( n.Status == (int)NodeStatus.Started && tna.Level == 1 )
 					return true;
-				else if ( n.Status == 2 )
+				else if ( n.Status == (int)NodeStatus.Started )
 					return parentShouldBeUnfilteredByAction;
 				else
 					return false;
 
 				case 4:
-				if ( n.Status == 3 || n.Status == 5 )
+				if ( n.Status == (int)NodeStatus.Waiting || n.Status == 5 )
 					return true;
 				return parentShouldBeUnfilteredByAction;
 				default:
