@@ -61,7 +61,7 @@ namespace Todo
 		private System.Windows.Forms.ToolStripMenuItem actionToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem onHoldToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem doneToolStripMenuItem;
-		private System.Windows.Forms.ToolStripMenuItem somedToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem somedayMaybeToolStripMenuItem;
 		private System.Windows.Forms.ContextMenuStrip rightClickMenu;
 		private System.Windows.Forms.ToolStripMenuItem newNoteToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem newSubnoteToolStripMenuItem;
@@ -228,7 +228,7 @@ namespace Todo
 			actionToolStripMenuItem.Image = action;
 			doneToolStripMenuItem.Image = done;
 			onHoldToolStripMenuItem.Image = hold;
-			somedToolStripMenuItem.Image = someday;
+			somedayMaybeToolStripMenuItem.Image = someday;
 		}
 
 		/// <summary>
@@ -1292,7 +1292,7 @@ namespace Todo
 			ArrayList indices = new ArrayList( nodesToMove.Length );
 			ArrayList newIndices = new ArrayList( nodesToMove.Length );
 			ArrayList oldParents = new ArrayList( nodesToMove.Length );
-			TreeNodeAdv oldParent = null;
+			TreeNodeAdv newParentAdv = null;
 			int modifier = 0;
 
 			if ( tree.DropPosition.Position == NodePosition.Inside )
@@ -1305,7 +1305,7 @@ namespace Todo
 					//Cannot make node a parent of itself
 					if ( !( n == newParent || n.Contains( newParent ) ) )
 					{
-						oldParent = tree.DropPosition.Node;
+						newParentAdv = tree.DropPosition.Node;
 						nodes.Add( node );
 						// Each earlier move shifts later siblings down by one, so the running
 						// count is added back to give the original index. For example, dragged
@@ -1331,8 +1331,8 @@ namespace Todo
 				// For Before and After drops, the target's parent receives the nodes. They are
 				// inserted in front of the target, or in front of the target's next sibling when
 				// dropping After.
-				Node oldPar = newParent.Parent;
-				oldParent = tree.DropPosition.Node.Parent;
+				Node targetParent = newParent.Parent;
+				newParentAdv = tree.DropPosition.Node.Parent;
 				Node nextNode = newParent;
 				if ( tree.DropPosition.Position == NodePosition.After )
 					nextNode = newParent.NextNode;
@@ -1342,7 +1342,7 @@ namespace Todo
 					Node n = node.Tag as Node;
 
 					//Cannot make node a parent of itself
-					if ( !( n == oldPar || n.Contains( oldPar ) ) )
+					if ( !( n == targetParent || n.Contains( targetParent ) ) )
 					{
 						nodes.Add( node );
 						oldParents.Add( node.Parent );
@@ -1352,26 +1352,26 @@ namespace Todo
 					}
 				}
 
-				int index = oldPar.Nodes.IndexOf( nextNode );
+				int index = targetParent.Nodes.IndexOf( nextNode );
 
 				foreach ( TreeNodeAdv node in nodesToMove )
 				{
 					Node n = node.Tag as Node;
 
 					//Cannot make node a parent of itself
-					if ( !( n == oldPar || n.Contains( oldPar ) ) )
+					if ( !( n == targetParent || n.Contains( targetParent ) ) )
 					{
 						// An index of -1 means no next sibling was found, for example when
 						// dropping after the last child, so the nodes are appended.
 						if ( index == -1 )
 						{
 							Changed( false );
-							oldPar.Nodes.Add( n );
+							targetParent.Nodes.Add( n );
 						}
 						else
 						{
 							Changed( false );
-							oldPar.Nodes.Insert( index, n );
+							targetParent.Nodes.Insert( index, n );
 							// Moving the index forward keeps the dragged nodes in their original
 							// order.
 							index++;
@@ -1383,7 +1383,7 @@ namespace Todo
 			}
 
 			if ( nodes.Count > 0 )
-				CommandPerformed( new MoveCommand( this, nodes, oldParent, oldParents, indices, newIndices ) );
+				CommandPerformed( new MoveCommand( this, nodes, newParentAdv, oldParents, indices, newIndices ) );
 
 			tree.EndUpdate( );
 		}
@@ -1587,7 +1587,7 @@ namespace Todo
 			IconMenuItemClick( (int)NodeStatus.Completed );
 		}
 
-		private void somedToolStripMenuItem_Click( object sender, System.EventArgs e )
+		private void somedayMaybeToolStripMenuItem_Click( object sender, System.EventArgs e )
 		{
 			IconMenuItemClick( 5 );
 		}
@@ -2318,7 +2318,7 @@ namespace Todo
 			this.actionToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem( );
 			this.onHoldToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem( );
 			this.doneToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem( );
-			this.somedToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem( );
+			this.somedayMaybeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem( );
 			this.rightClickMenu = new System.Windows.Forms.ContextMenuStrip( this.components );
 			this.newNoteToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem( );
 			this.newSubnoteToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem( );
@@ -2368,7 +2368,7 @@ namespace Todo
             this.actionToolStripMenuItem,
             this.onHoldToolStripMenuItem,
             this.doneToolStripMenuItem,
-            this.somedToolStripMenuItem} );
+            this.somedayMaybeToolStripMenuItem} );
 			this.iconMenu.Name = "iconMenu";
 			this.iconMenu.Size =
 				new System.Drawing.Size( 155, 114 );
@@ -2417,16 +2417,16 @@ namespace Todo
 			this.doneToolStripMenuItem.Click +=
 				new System.EventHandler( this.doneToolStripMenuItem_Click );
 			// 
-			// somedToolStripMenuItem
+			// somedayMaybeToolStripMenuItem
 			// 
-			this.somedToolStripMenuItem.ImageScaling =
+			this.somedayMaybeToolStripMenuItem.ImageScaling =
 				System.Windows.Forms.ToolStripItemImageScaling.None;
-			this.somedToolStripMenuItem.Name = "somedToolStripMenuItem";
-			this.somedToolStripMenuItem.Size =
+			this.somedayMaybeToolStripMenuItem.Name = "somedayMaybeToolStripMenuItem";
+			this.somedayMaybeToolStripMenuItem.Size =
 				new System.Drawing.Size( 154, 22 );
-			this.somedToolStripMenuItem.Text = "Someday/Maybe";
-			this.somedToolStripMenuItem.Click +=
-				new System.EventHandler( this.somedToolStripMenuItem_Click );
+			this.somedayMaybeToolStripMenuItem.Text = "Someday/Maybe";
+			this.somedayMaybeToolStripMenuItem.Click +=
+				new System.EventHandler( this.somedayMaybeToolStripMenuItem_Click );
 			// 
 			// rightClickMenu
 			// 
